@@ -1,0 +1,9 @@
+using Autodesk.DesignScript.Runtime;
+
+namespace DynamoSimulation.RSA
+{
+    [IsVisibleInDynamoLibrary(false)]
+    public abstract class AnalyticalModelBase
+    {
+    }
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime;
+
+using RobotOM;
+
+using Autodesk.DesignScript.Geometry;
+using Autodesk.DesignScript.Runtime;
+using DynamoSimulation.RSA.AnalyticalModel;
+
+namespace DynamoSimulation.RSA
+{
+    class RSAAttributesUtils
+    {
+        #region Internal Methods
+
+        internal static bool IsAttributesNameAvailableForThisType(string name, int labelType)
+        {
+            if (labelType == (int)IRobotLabelType.I_LT_SUPPORT && name == "None") return true;
+            if (RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)labelType).Find(name, 1) < 1)
+                return false;
+            return true;
+        }
+
+
+        internal static bool SetAttributesById(string name, int labelType, int id) {
+            if (!RSACore.RSAInstance.EnsureRSA()) throw new Exception("Error");
+            if (!IsAttributesNameAvailableForThisType(name, labelType)) {
+                return false;
+            }
+            switch (labelType)
+            {
+                case (int)IRobotLabelType.I_LT_BAR_SECTION:
+                case 4:
+                case 5:
+                case 6:
+                case 8:
+                case 16:
+                    RobotBar bar = RSABarsUtils.GetRSABarById(id);
+                    if (bar != null)
+                    {
+                        bar.SetLabel((IRobotLabelType)labelType, name);
+                        return true;
+                    }
+                    return false;
+                case (int)IRobotLabelType.I_LT_SUPPORT:
+                case 1:
+                case 2:
+                case 15:
+                    RobotNode node = RSANodesUtils.GetRSANodeById(id);
+                    if (node != null)
+                    {
+                        if (name == "None")
+                        {
+                            if (node.HasLabel(IRobotLabelType.I_LT_SUPPORT) == 1)
+                                node.RemoveLabel(IRobotLabelType.I_LT_SUPPORT);
+                        }
+                        else
+                        {
+                            node.SetLabel((IRobotLabelType)labelType, name);
+                        }
+                        return true;
+                    }
+                    return false;
+                default:
+                    return false;
+            }
+        }
+
+        internal static bool SetAttributesByIds(string name, int labelType, List<int> ids)
+        {
+            if (!IsAttributesNameAvailableForThisType(name, labelType))
+            {
+                return false;
+            }
+            switch (labelType)
+            {
+                case (int)IRobotLabelType.I_LT_BAR_SECTION:
+                case 4:
+                case 5:
+                case 6:
+                case 8:
+                case 16:
+                    RobotSelection barSelection = RSASelectionUtils.SetBarsSelection(ids);
+                    if (barSelection.Count > 0)
+                    {
+                        RSACore.RSAInstance.RSABars.SetLabel(barSelection, (IRobotLabelType)labelType, name);
+                        return true;
+                    }
+                    return false;
+                case (int)IRobotLabelType.I_LT_SUPPORT:
+                case 1:
+                case 2:
+                case 15:
+                    RobotSelection nodeSelection = RSASelectionUtils.SetNodesSelection(ids);
+                    if (nodeSelection.Count > 0)
+                    {
+                        RSACore.RSAInstance.RSANodes.SetLabel(nodeSelection, (IRobotLabelType)labelType, name);
+                        return true;
+                    }
+                    return false;
+                default:
+                    return false;
+            }
+        }
+
+        internal static bool GetAttributesByName(string name, int labelType, int id)
+        {
+            if (!IsAttributesNameAvailableForThisType(name, labelType))
+            {
+                return false;
+            }
+            IRobotLabel label =
+                RSACore.RSAInstance.RSAApplication.Project.
+                Structure.Labels.CreateLike((IRobotLabelType)labelType, name, "temp");
+            IRobotBarSectionData barData = label.Data as IRobotBarSectionData;
+            switch (labelType)
+            {
+                case (int)IRobotLabelType.I_LT_BAR_SECTION:
+                    RobotBar bar = RSABarsUtils.GetRSABarById(id);
+                    if (bar != null)
+                    {
+                        bar.SetLabel((IRobotLabelType)labelType, name);
+                        return true;
+                    }
+                    return false;
+                default:
+                    return false;
+            }
+        }
+
+        public static List<string> GetAllRSALabel(int Labeltype)
+        {
+            List<string> list = new List<string>();
+            RobotNamesArray name = RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)Labeltype);
+            for (int i=1; i<name.Count+1; i++)
+            {
+                string l = name.Get(i);
+                list.Add(l);
+            }
+            return list;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using DynamoSimulation.RSA.AnalyticalModel;
+using Autodesk.DesignScript.Runtime;
+
+namespace DynamoSimulation.RSA.RSAResults
+{
+    public class BarForces
+    {
+        # region Constructors
+        private BarForces() { }
+        # endregion
+
+        # region Methods 
+        public static double GetMaxValue(string name, AnalyticalBar bar, int loadCase = 1)
+        {
+            try
+            {
+                RSAResultsUtils.CheckResultsSingleBar(name, bar.Id, "Force", loadCase);
+                return RSAResultsUtils.GetBarMaxValue(name, bar.Id, loadCase);
+            }
+            catch 
+            { 
+                throw;
+            }
+        }
+        public static double GetMinValue(string name, AnalyticalBar bar, int loadCase = 1)
+        {
+            try
+            {
+                RSAResultsUtils.CheckResultsSingleBar(name, bar.Id, "Force", loadCase);
+                return RSAResultsUtils.GetBarMinValue(name, bar.Id, loadCase);
+            }
+            catch 
+            { 
+                throw; 
+            }
+        }
+        [MultiReturn(new[] { "Max Value", "Max Position", "Max Bar Id", "Max Case Id", "Min Value", "Min Position", "Min Bar Id", "Min Case Id" })]
+        public static Dictionary<string, object> GetExtremeValuesAndPositionsByLists(string name, List<object> elements, List<int> loadCases)
+        {
+            if (loadCases == null)
+                loadCases = new List<int> { 1 };
+
+            List<int> ids = new List<int>();
+            var bars = elements.OfType<AnalyticalBar>();
+            foreach (var bar in bars)
+                ids.Add(bar.Id);
+            try
+            {
+                RSAResultsUtils.CheckResultsMultipleBars(name, ids, "Force", loadCases);
+
+                var max = RSAResultsUtils.GetBarMaxValuePositionCase(name, ids, loadCases);
+                var min = RSAResultsUtils.GetBarMinValuePositionCase(name, ids, loadCases);
+
+                return new Dictionary<string, object> {
+                    {"Max Value", max.Item1},
+                    {"Max Position", max.Item2},
+                    {"Max Bar Id", max.Item3},
+                    {"Max Case Id", max.Item4},
+                    {"Min Value", min.Item1},
+                    {"Min Position", min.Item2},
+                    {"Min Bar Id", min.Item3},
+                    {"Min Case Id", min.Item4}
+                };
+            }
+            catch 
+            { 
+                throw; 
+            }
+        }
+        [MultiReturn(new[] { "Max Value", "Max Position", "Min Value", "Min Position" })]
+        public static Dictionary<string, object> GetExtremeValuesAndPositions(string name, AnalyticalBar bar, int loadCase = 1)
+        {
+           try
+            {
+                RSAResultsUtils.CheckResultsSingleBar(name, bar.Id, "Force", loadCase);
+
+                var max = RSAResultsUtils.GetBarMaxValuePosition(name, bar.Id, loadCase);
+                var min = RSAResultsUtils.GetBarMinValuePosition(name, bar.Id, loadCase);
+
+                return new Dictionary<string, object> { 
+                    {"Max Value", max.Item1}, 
+                    {"Max Position", max.Item2}, 
+                    {"Min Value", min.Item1}, 
+                    {"Min Position", min.Item2} 
+                };
+            }
+            catch
+            {
+                throw;
+            }
+
+        }    
+        public static double GetValueAt(string name, AnalyticalBar bar, int loadCase = 1, double position = 0.5)
+         {
+            try
+            {
+                RSAResultsUtils.CheckResultsSingleBar(name, bar.Id, "Force", loadCase);
+
+                if (position < 0 || position > 1)
+                    throw new Exception("Position should be defined between 0 and 1");
+
+                return RSAResultsUtils.GetBarForcesResultsValueAt(name, bar.Id, loadCase, position);
+            }
+            catch 
+            { 
+                throw;
+            }
+        }
+        [MultiReturn(new[] { "FX", "FY", "FZ", "MX", "MY", "MZ" })]
+        public static Dictionary<string, object> GetValuesAt(AnalyticalBar bar, int loadCase = 1, double position = 0.5)
+        {
+            try
+            {
+                RSAResultsUtils.CheckResultsSingleBar("FX", bar.Id, "Force", loadCase);
+
+                if (position < 0 || position > 1)
+                    throw new Exception("Position should be defined between 0 and 1");
+
+                return new Dictionary<string, object>{
+                    {"FX", RSAResultsUtils.GetBarForcesResultsValueAt("FX", bar.Id, loadCase, position)},
+                    {"FY", RSAResultsUtils.GetBarForcesResultsValueAt("FY", bar.Id, loadCase, position)},
+                    {"FZ", RSAResultsUtils.GetBarForcesResultsValueAt("FZ", bar.Id, loadCase, position)},
+                    {"MX", RSAResultsUtils.GetBarForcesResultsValueAt("MX", bar.Id, loadCase, position)},
+                    {"MY", RSAResultsUtils.GetBarForcesResultsValueAt("MY", bar.Id, loadCase, position)},
+                    {"MZ", RSAResultsUtils.GetBarForcesResultsValueAt("MZ", bar.Id, loadCase, position)}  
+                };  
+            }
+            catch 
+            {
+                throw;
+            }
+        }
+        # endregion
+
+
+
+    }
+
+}
