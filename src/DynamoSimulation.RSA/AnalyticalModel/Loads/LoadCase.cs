@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.DesignScript.Runtime;
-using DynamoSimulation.RSA.RSAObjectManager;
-using DynamoSimulation.RSA.Utils;
 using DynamoServices;
 using System.Xml;
 

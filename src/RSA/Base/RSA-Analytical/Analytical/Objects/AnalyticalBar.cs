@@ -70,7 +70,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel
             {
                 serializeId = new SerializeRSAObjectId();
 
-                int barId = RSACore.RSAInstance.SyncRSADataModel.FindSyncBarIndexByNodesIds(startNode.Id, endNode.Id);
+                int barId = RSACore.RSAInstance.SyncRSADataModel.FindBarIdInSyncBarsByNodesIds(startNode.Id, endNode.Id);
                 if (barId == -1)
                 {
                     analyticalBar = new AnalyticalBar(startNode, endNode);
