@@ -111,13 +111,10 @@ namespace RobotOM
             for (int c = 0; c < cases.Count; c++)
             {
                 var result = new CaseResult();
-                var reactions = new double[n];
                 foreach (var bar in bars)
                 {
                     double[] q;
-                    var copy = bar.WithResults(u, c, spanLoads[c].TryGetValue(bar.Number, out q) ? q : new double[3]);
-                    copy.AddEndForces(reactions);
-                    result.Bars[bar.Number] = copy;
+                    result.Bars[bar.Number] = bar.WithResults(u, c, spanLoads[c].TryGetValue(bar.Number, out q) ? q : new double[3]);
                 }
                 foreach (var pair in nodeIndex)
                 {
@@ -127,7 +124,8 @@ namespace RobotOM
                     {
                         int i = 6 * pair.Value + d;
                         displacement[d] = u[i, c];
-                        reaction[d] = held[i] ? reactions[i] - loads[i, c] : 0;
+                        for (int j = 0; j < n && held[i]; j++) reaction[d] += k[i, j] * u[j, c];
+                        if (held[i]) reaction[d] -= loads[i, c];
                     }
                     result.NodeDisplacements[pair.Key] = displacement;
                     result.NodeReactions[pair.Key] = reaction;
@@ -360,16 +358,6 @@ namespace RobotOM
                 copy.endForces[i] -= fixedEnd[i];
             }
             return copy;
-        }
-
-        /// <summary>Adds the end forces, in global axes, to the nodes' sums (K u).</summary>
-        internal void AddEndForces(double[] sums)
-        {
-            for (int a = 0; a < 12; a += 3)
-            {
-                var g = ToGlobal(endForces, a);
-                for (int i = 0; i < 3; i++) sums[GlobalDof(a + i)] += g[i];
-            }
         }
 
         /// <summary>FX FY FZ MX MY MZ (local) at a relative position.</summary>

@@ -102,7 +102,7 @@ namespace DynamoSimulation.RSA.RSAResults
                 if (position < 0 || position > 1)
                     throw new Exception("Position should be defined between 0 and 1");
 
-                return RSAResultsUtils.GetBarForcesResultsValueAt(name, bar.Id, loadCase, position);
+                return RSAResultsUtils.GetBarStressesResultsValueAt(name, bar.Id, loadCase, position);
             }
             catch 
             { 
