@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.DesignScript.Geometry;
+using DynamoServices;
 using DynamoSimulation.RSA.AnalyticalModel;
 using DynamoSimulation.RSA.AnalyticalModel.Loads;
 using RobotOM;
@@ -241,6 +242,25 @@ namespace DynamoSimulation.RSA.Tests
             Assert.Equal(uniform.Id, uniform2.Id);
             Assert.Equal(-2, Record(loadCase.Id, uniform.Id).GetValue(2));
             Assert.Equal(2, ((IRobotSimpleCase)Structure.Cases.Get(loadCase.Id)).Records.Count);
+        }
+
+        [Fact]
+        public void ALoadStillChangesInPlaceAfterAnEarlierCaseIsRemoved()
+        {
+            StartRobot();
+            var node = At("node", () => AnalyticalNode.ByCoordinates(0, 0, 0));
+            var first = At("first", () => LoadCase.ByNatureAndType("Dead", "Simple", "G"));
+            var second = At("second", () => LoadCase.ByNatureAndType("Live", "Simple", "Q"));
+            var load = At("load", () => PointLoad.ByNodes(List(node), second, 0, 0, -1));
+            EndRun();
+            first.Dispose();
+            foreach (var fz in new[] { -2.0, -3.0 })
+            {
+                ExecutionEvents.RaiseGraphPreExecution();
+                At("load", () => PointLoad.ByNodes(List(node), second, 0, 0, fz));
+                EndRun();
+                Assert.Equal(fz, Record(second.Id, load.Id).GetValue(2));
+            }
         }
 
         [Fact]

@@ -88,7 +88,7 @@ namespace DynamoSimulation.RSA
                     {
                         SyncPointLoad syncPointLoad = new SyncPointLoad();
                         syncPointLoad.IDs[0] = iter2;
-                        syncPointLoad.IDs[1] = iter;
+                        syncPointLoad.IDs[1] = cas.Number;
                         if (loads.Get(iter2).Objects.ToText() != string.Empty)
                         {
                             for (int iter3 = 1; iter3 < loads.Get(iter2).Objects.Count + 1; iter3++)
@@ -124,7 +124,7 @@ namespace DynamoSimulation.RSA
                     {
                         SyncUniformLoad syncUniformLoad = new SyncUniformLoad();
                         syncUniformLoad.IDs[0] = iter2;
-                        syncUniformLoad.IDs[1] = iter;
+                        syncUniformLoad.IDs[1] = cas.Number;
                         if (loads.Get(iter2).Objects.ToText() != string.Empty)
                         {
                             for (int iter3 = 1; iter3 < loads.Get(iter2).Objects.Count + 1; iter3++)
