@@ -149,21 +149,29 @@ namespace RobotOM
         object Get(int index);
     }
 
-    internal class RobotCollection : IRobotCollection
+    /// <summary>A read-only list, 1-based.</summary>
+    public abstract class RobotList<T>
     {
-        private readonly List<object> items;
+        internal readonly List<T> Items;
 
-        internal RobotCollection(IEnumerable<object> items)
+        internal RobotList(IEnumerable<T> items)
         {
-            this.items = items.ToList();
+            Items = items.ToList();
         }
 
-        public int Count { get { return items.Count; } }
+        public int Count { get { return Items.Count; } }
 
         /// <summary>The item at a 1-based index.</summary>
-        public object Get(int index)
+        public T Get(int index)
         {
-            return items[index - 1];
+            return Items[index - 1];
+        }
+    }
+
+    internal class RobotCollection : RobotList<object>, IRobotCollection
+    {
+        internal RobotCollection(IEnumerable<object> items) : base(items)
+        {
         }
     }
 
@@ -365,27 +373,16 @@ namespace RobotOM
         public object Data { get; internal set; }
     }
 
-    public class RobotNamesArray
+    public class RobotNamesArray : RobotList<string>
     {
-        private readonly List<string> names;
-
-        internal RobotNamesArray(IEnumerable<string> names)
+        internal RobotNamesArray(IEnumerable<string> names) : base(names)
         {
-            this.names = names.ToList();
-        }
-
-        public int Count { get { return names.Count; } }
-
-        /// <summary>The name at a 1-based index.</summary>
-        public string Get(int index)
-        {
-            return names[index - 1];
         }
 
         /// <summary>The 1-based index of the name, searched from a 1-based start; 0 where absent.</summary>
         public int Find(string name, int start)
         {
-            int index = names.IndexOf(name, Math.Max(start - 1, 0));
+            int index = Items.IndexOf(name, Math.Max(start - 1, 0));
             return index + 1;
         }
     }

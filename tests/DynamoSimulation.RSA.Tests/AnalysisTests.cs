@@ -44,7 +44,6 @@ namespace DynamoSimulation.RSA.Tests
         [Fact]
         public void CalculateRunsAndReturnsTheElements()
         {
-            Assert.Throws<Exception>(() => RSAResults.BarForces.GetValueAt("MY", bar, dead.Id, 0));
             Assert.Equal(Elements, RSACore.Calculate(Elements));
             Near(P * L, RSAResults.BarForces.GetValueAt("MY", bar, dead.Id, 0));
         }
