@@ -124,8 +124,9 @@ namespace RobotOM
                     {
                         int i = 6 * pair.Value + d;
                         displacement[d] = u[i, c];
-                        for (int j = 0; j < n && held[i]; j++) reaction[d] += k[i, j] * u[j, c];
-                        if (held[i]) reaction[d] -= loads[i, c];
+                        if (!held[i]) continue;
+                        reaction[d] = -loads[i, c];
+                        for (int j = 0; j < n; j++) reaction[d] += k[i, j] * u[j, c];
                     }
                     result.NodeDisplacements[pair.Key] = displacement;
                     result.NodeReactions[pair.Key] = reaction;

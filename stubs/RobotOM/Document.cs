@@ -263,6 +263,13 @@ namespace RobotOM
 
     public abstract class RobotDataServer<T> : RobotServer<T> where T : RobotDataObject
     {
+        internal readonly RobotLabelServer Labels;
+
+        internal RobotDataServer(RobotLabelServer labels)
+        {
+            Labels = labels;
+        }
+
         /// <summary>Sets the label on each selected object that exists.</summary>
         public void SetLabel(RobotSelection selection, IRobotLabelType type, string name)
         {
@@ -297,16 +304,13 @@ namespace RobotOM
 
     public class RobotNodeServer : RobotDataServer<RobotNode>
     {
-        private readonly RobotLabelServer labels;
-
-        internal RobotNodeServer(RobotLabelServer labels)
+        internal RobotNodeServer(RobotLabelServer labels) : base(labels)
         {
-            this.labels = labels;
         }
 
         public void Create(int number, double x, double y, double z)
         {
-            Add(number, new RobotNode(labels) { X = x, Y = y, Z = z });
+            Add(number, new RobotNode(Labels) { X = x, Y = y, Z = z });
         }
 
         /// <summary>The node of that number, null where there is none.</summary>
@@ -318,16 +322,13 @@ namespace RobotOM
 
     public class RobotBarServer : RobotDataServer<RobotBar>
     {
-        private readonly RobotLabelServer labels;
-
-        internal RobotBarServer(RobotLabelServer labels)
+        internal RobotBarServer(RobotLabelServer labels) : base(labels)
         {
-            this.labels = labels;
         }
 
         public void Create(int number, int startNode, int endNode)
         {
-            Add(number, new RobotBar(labels) { StartNode = startNode, EndNode = endNode });
+            Add(number, new RobotBar(Labels) { StartNode = startNode, EndNode = endNode });
         }
 
         /// <summary>The bar of that number, null where there is none.</summary>
