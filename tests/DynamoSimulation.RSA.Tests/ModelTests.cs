@@ -245,6 +245,39 @@ namespace DynamoSimulation.RSA.Tests
         }
 
         [Fact]
+        public void LoadsOfTwoCasesAtTheSameRecordNumbersAreEachFoundByTheirOwnNode()
+        {
+            StartRobot();
+            PointLoad snowPoint = null;
+            Func<bool, LoadCase[]> run = withSnowPoint =>
+            {
+                var node = At("node", () => AnalyticalNode.ByCoordinates(4, 0, 0));
+                var bar = At("bar", () => AnalyticalBar.ByPoints(Point.ByCoordinates(0, 0, 0), Point.ByCoordinates(4, 0, 0)));
+                var dead = At("G", () => LoadCase.ByNatureAndType("Dead", "Simple", "G"));
+                var snow = At("S", () => LoadCase.ByNatureAndType("Snow", "Simple", "S"));
+                At("pointG", () => PointLoad.ByNodes(List(node), dead, 0, 0, -1));
+                At("uniformG", () => UniformLoad.ByBars(List(bar), dead, 0, 0, -2));
+                if (withSnowPoint) snowPoint = At("pointS", () => PointLoad.ByNodes(List(node), snow, 0, 0, -3));
+                At("uniformS", () => UniformLoad.ByBars(List(bar), snow, 0, 0, -4));
+                return new[] { dead, snow };
+            };
+            run(true);
+            NextRun();
+            var cases = run(true);
+            Assert.Equal(new[] { -1.0, -2 }, new[] { Record(cases[0].Id, 1).GetValue(2), Record(cases[0].Id, 2).GetValue(2) });
+            Assert.Equal(new[] { -3.0, -4 }, new[] { Record(cases[1].Id, 1).GetValue(2), Record(cases[1].Id, 2).GetValue(2) });
+            Assert.Equal(2, ((IRobotSimpleCase)Structure.Cases.Get(cases[1].Id)).Records.Count);
+
+            // The snow point load has left the graph; the dead one of the same number has run again.
+            NextRun();
+            run(false);
+            snowPoint.Dispose();
+            Assert.Equal(-4, Record(cases[1].Id, 1).GetValue(2));
+            Assert.Null(Record(cases[1].Id, 2));
+            Assert.Equal(2, ((IRobotSimpleCase)Structure.Cases.Get(cases[0].Id)).Records.Count);
+        }
+
+        [Fact]
         public void ALoadStillChangesInPlaceAfterAnEarlierCaseIsRemoved()
         {
             StartRobot();

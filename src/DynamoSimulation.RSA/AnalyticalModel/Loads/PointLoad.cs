@@ -126,8 +126,8 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
             else
             {
 
-                var isAllowToModify = ObjectTracedManager.IsAllowToModifyByRSAIdAndType(objId.ObjectId, "PointLoad");
-                analyticalPointLoad = ObjectTracedManager.GetAnalyticalPointLoadByRSAId(objId.ObjectId);
+                var isAllowToModify = ObjectTracedManager.IsAllowToModifyUIDAndType(objId.ObjectUniqueId, "PointLoad");
+                analyticalPointLoad = ObjectTracedManager.GetAnalyticalObjectByUId(objId.ObjectUniqueId) as PointLoad;
                 if (analyticalPointLoad != null)
                 {
                     if (isAllowToModify == 0)
@@ -187,7 +187,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing && ObjectTracedManager.IsAllowToModifyByRSAIdAndType(Id, "PointLoad") == 0)
+            if (disposing && ObjectTracedManager.IsAllowToModifyUIDAndType(UniqueId, "PointLoad") == 0)
             {
                 RemoveForDispose();
             }

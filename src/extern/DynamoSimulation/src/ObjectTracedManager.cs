@@ -75,7 +75,7 @@ namespace DynamoSimulation.RSA
    /// </summary>
    /// <param name="uniqueId">The unique id.</param>
    /// <returns>Object that can be casted to a specified type.</returns>
-   private static object GetAnalyticalObjectByUId(int uniqueId)
+   internal static object GetAnalyticalObjectByUId(int uniqueId)
     {
       Tuple<int, string, object, bool> itemFound;
       if (ObjectsDictionary.TryGetValue(uniqueId, out itemFound))

@@ -184,8 +184,8 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
         TraceUtils.SetTraceData(RSA_TRACE_ID,idTrace);
         return currentLoad;
         }
-      int allowChange = ObjectTracedManager.IsAllowToModifyByRSAIdAndType(idTrace.ObjectId, "UniformLoad");
-      currentLoad = ObjectTracedManager.GetAnalyticalUniformLoadByRSAId(idTrace.ObjectId);
+      int allowChange = ObjectTracedManager.IsAllowToModifyUIDAndType(idTrace.ObjectUniqueId, "UniformLoad");
+      currentLoad = ObjectTracedManager.GetAnalyticalObjectByUId(idTrace.ObjectUniqueId) as UniformLoad;
       if (currentLoad != null)// Object still exist
         {
         /*If the original object has change the id, 
@@ -247,7 +247,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
       {
       if (!disposing)
         return;
-      if (ObjectTracedManager.IsAllowToModifyByRSAIdAndType(this.Id, "UniformLoad") != 0)
+      if (ObjectTracedManager.IsAllowToModifyUIDAndType(this.UniqueId, "UniformLoad") != 0)
         return;
       RemoveForDispose();
       }
