@@ -95,7 +95,10 @@ namespace DynamoSimulation.RSA
                     RobotSelection nodeSelection = RSASelectionUtils.SetNodesSelection(ids);
                     if (nodeSelection.Count > 0)
                     {
-                        RSACore.RSAInstance.RSANodes.SetLabel(nodeSelection, (IRobotLabelType)labelType, name);
+                        if (name == "None")
+                            ids.ForEach(id => SetAttributesById(name, labelType, id));
+                        else
+                            RSACore.RSAInstance.RSANodes.SetLabel(nodeSelection, (IRobotLabelType)labelType, name);
                         return true;
                     }
                     return false;

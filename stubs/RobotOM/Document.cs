@@ -24,7 +24,7 @@ namespace RobotOM
 
     public enum IRobotCaseAnalizeType { I_CAT_STATIC_LINEAR }
 
-    public enum IRobotCombinationType { I_CBT_SLS }
+    public enum IRobotCombinationType { I_CBT_ULS, I_CBT_SLS }
 
     public enum IRobotLoadRecordType { I_LRT_NODE_FORCE, I_LRT_BAR_UNIFORM, I_LRT_DEAD }
 

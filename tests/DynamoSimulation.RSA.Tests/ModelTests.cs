@@ -69,6 +69,9 @@ namespace DynamoSimulation.RSA.Tests
             AnalyticalNode.SetSupportByName(List(a, b), "Pinned");
             Assert.Equal(1, Structure.Nodes.Get(a.Id).HasLabel(IRobotLabelType.I_LT_SUPPORT));
             Assert.Equal(1, Structure.Nodes.Get(b.Id).HasLabel(IRobotLabelType.I_LT_SUPPORT));
+            AnalyticalNode.SetSupportByName(List(a, b), "None");
+            Assert.Equal(0, Structure.Nodes.Get(a.Id).HasLabel(IRobotLabelType.I_LT_SUPPORT));
+            Assert.Equal(0, Structure.Nodes.Get(b.Id).HasLabel(IRobotLabelType.I_LT_SUPPORT));
 
             Assert.Equal("Incorrect support name", Assert.Throws<ArgumentException>(() => a.SetSupportByName("")).Message);
             Assert.Contains("the support named Roller exists", Assert.Throws<Exception>(() => a.SetSupportByName("Roller")).Message);
@@ -155,6 +158,14 @@ namespace DynamoSimulation.RSA.Tests
             }
             Assert.Equal(4, Structure.Cases.GetAll().Count);
 
+            var combination = At("ULS", () => LoadCase.ByNatureAndType("ULS", "Combination", "C"));
+            Assert.Equal(IRobotCaseType.I_CT_COMBINATION, Structure.Cases.Get(combination.Id).Type);
+            Assert.Equal("C", Structure.Cases.Get(combination.Id).Name);
+            NextRun();
+            At("ULS", () => LoadCase.ByNatureAndType("ULS", "Combination", "C renamed"));
+            Assert.Equal("C renamed", Structure.Cases.Get(combination.Id).Name);
+            Assert.Equal(IRobotCaseNature.I_CN_ACCIDENTAL, Structure.Cases.Get(combination.Id).Nature);
+
             Assert.Equal("Case nature is not set", Assert.Throws<ArgumentException>(() => LoadCase.ByNatureAndType("", "Simple", "x")).Message);
             Assert.Equal("Case type is not set", Assert.Throws<ArgumentException>(() => LoadCase.ByNatureAndType("Dead", "", "x")).Message);
             Assert.Equal("Case name is not set", Assert.Throws<ArgumentException>(() => LoadCase.ByNatureAndType("Dead", "Simple", "")).Message);
@@ -176,6 +187,14 @@ namespace DynamoSimulation.RSA.Tests
             Assert.Equal(-1, records.Get(1).GetValue((short)IRobotDeadRecordValues.I_DRV_Z));
             Assert.Equal(2, records.Get(1).GetValue((short)IRobotDeadRecordValues.I_DRV_COEFF));
 
+            var node = At("node", () => AnalyticalNode.ByCoordinates(0, 0, 0));
+            var loaded = At("loaded", () => LoadCase.ByNatureAndType("Dead", "Simple", "G2"));
+            At("load", () => PointLoad.ByNodes(List(node), loaded, 0, 0, -5));
+            loaded.ModelSelfWeight(3);
+            Assert.Equal(new[] { 0.0, 0, -5, 0, 0, 0 }, Values(Record(loaded.Id, 1)));
+            Assert.Equal(IRobotLoadRecordType.I_LRT_DEAD, Record(loaded.Id, 2).Type);
+            Assert.Equal(3, Record(loaded.Id, 2).GetValue((short)IRobotDeadRecordValues.I_DRV_COEFF));
+
             var live = At("live", () => LoadCase.ByNatureAndType("Live", "Simple", "Q"));
             Assert.Throws<ArgumentNullException>(() => live.ModelSelfWeight(1));
             Assert.Equal(0, ((IRobotSimpleCase)Structure.Cases.Get(live.Id)).Records.Count);
@@ -192,6 +211,11 @@ namespace DynamoSimulation.RSA.Tests
             Assert.Equal(IRobotLoadRecordType.I_LRT_NODE_FORCE, record.Type);
             Assert.Equal(a.Id + " " + b.Id, record.Objects.ToText());
             Assert.Equal(new[] { 1.0, 2, 3, 4, 5, 6 }, Values(record));
+
+            // The same call site again in this run, with FX and FY swapped: another load.
+            var swapped = At("load", () => PointLoad.ByNodes(List(a, b), loadCase, 2, 1, 3, 4, 5, 6));
+            Assert.NotEqual(load.Id, swapped.Id);
+            Assert.Equal(new[] { 2.0, 1, 3, 4, 5, 6 }, Values(Record(loadCase.Id, swapped.Id)));
             Assert.Throws<ArgumentNullException>(() => PointLoad.ByNodes(List(a), null));
         }
 
@@ -205,6 +229,11 @@ namespace DynamoSimulation.RSA.Tests
             Assert.Equal(IRobotLoadRecordType.I_LRT_BAR_UNIFORM, record.Type);
             Assert.Equal(bar.Id.ToString(), record.Objects.ToText());
             Assert.Equal(new[] { 0.0, 0, -2000, 0, 0, 0 }, Values(record));
+
+            // The same call site again in this run, with FX and FZ swapped: another load.
+            var swapped = At("load", () => UniformLoad.ByBars(List(bar), loadCase, -2000, 0, 0));
+            Assert.NotEqual(load.Id, swapped.Id);
+            Assert.Equal(new[] { -2000.0, 0, 0, 0, 0, 0 }, Values(Record(loadCase.Id, swapped.Id)));
             Assert.Throws<ArgumentNullException>(() => UniformLoad.ByBars(null, loadCase));
         }
 
@@ -214,14 +243,16 @@ namespace DynamoSimulation.RSA.Tests
             var a = At("a", () => AnalyticalNode.ByCoordinates(0, 0, 0));
             var b = At("b", () => AnalyticalNode.ByCoordinates(4, 0, 0));
             var bar = At("bar", () => AnalyticalBar.ByAnalyticalNodes(a, b));
+            var c = At("c", () => AnalyticalNode.ByCoordinates(4, 0, 3));
+            var other = At("other", () => AnalyticalBar.ByAnalyticalNodes(b, c));
             var loadCase = At("case", () => LoadCase.ByNatureAndType("Dead", "Simple", "G"));
-            var point = At("point", () => PointLoad.ByNodes(List(b), loadCase, 0, 0, -10));
-            var uniform = At("uniform", () => UniformLoad.ByBars(List(bar), loadCase, 0, 0, -1));
+            var point = At("point", () => PointLoad.ByNodes(List(a, b), loadCase, 0, 0, -10));
+            var uniform = At("uniform", () => UniformLoad.ByBars(List(bar, other), loadCase, 0, 0, -1));
 
             NextRun();
             var a2 = At("a", () => AnalyticalNode.ByCoordinates(0, 1, 0));
             var b2 = At("b", () => AnalyticalNode.ByCoordinates(4, 0, 0));
-            var c = At("c", () => AnalyticalNode.ByCoordinates(4, 0, 3));
+            At("c", () => AnalyticalNode.ByCoordinates(4, 0, 3));
             var bar2 = At("bar", () => AnalyticalBar.ByAnalyticalNodes(a2, c));
             var loadCase2 = At("case", () => LoadCase.ByNatureAndType("Dead", "Simple", "G renamed"));
             var point2 = At("point", () => PointLoad.ByNodes(List(b2), loadCase2, 0, 0, -20));
@@ -233,14 +264,16 @@ namespace DynamoSimulation.RSA.Tests
             Assert.Equal(3, Structure.Nodes.GetAll().Count);
             Assert.Equal(bar.Id, bar2.Id);
             Assert.Equal(c.Id, Structure.Bars.Get(bar.Id).EndNode);
-            Assert.Equal(1, Structure.Bars.GetAll().Count);
+            Assert.Equal(2, Structure.Bars.GetAll().Count);
             Assert.Equal(loadCase.Id, loadCase2.Id);
             Assert.Equal("G renamed", Structure.Cases.Get(loadCase.Id).Name);
             Assert.Equal(1, Structure.Cases.GetAll().Count);
             Assert.Equal(point.Id, point2.Id);
             Assert.Equal(-20, Record(loadCase.Id, point.Id).GetValue(2));
+            Assert.Equal(b.Id.ToString(), Record(loadCase.Id, point.Id).Objects.ToText());
             Assert.Equal(uniform.Id, uniform2.Id);
             Assert.Equal(-2, Record(loadCase.Id, uniform.Id).GetValue(2));
+            Assert.Equal(bar.Id.ToString(), Record(loadCase.Id, uniform.Id).Objects.ToText());
             Assert.Equal(2, ((IRobotSimpleCase)Structure.Cases.Get(loadCase.Id)).Records.Count);
         }
 
@@ -307,19 +340,25 @@ namespace DynamoSimulation.RSA.Tests
             var pointCase = At("pointCase", () => LoadCase.ByNatureAndType("Live", "Simple", "Q"));
             var firstPoint = At("p1", () => PointLoad.ByNodes(List(a), pointCase, 0, 0, -1));
             var secondPoint = At("p2", () => PointLoad.ByNodes(List(b), pointCase, 0, 0, -2));
+            var uniformAfterPoints = At("u0", () => UniformLoad.ByBars(List(bar), pointCase, 0, 0, -5));
             var barCase = At("barCase", () => LoadCase.ByNatureAndType("Snow", "Simple", "S"));
             var firstUniform = At("u1", () => UniformLoad.ByBars(List(bar), barCase, 0, 0, -3));
             var secondUniform = At("u2", () => UniformLoad.ByBars(List(bar), barCase, 0, 0, -4));
+            var pointAfterUniforms = At("p3", () => PointLoad.ByNodes(List(a), barCase, 0, 0, -6));
             EndRun();
 
             firstPoint.Dispose();
-            Assert.Equal(1, secondPoint.Id);
+            Assert.Equal(new[] { 1, 2 }, new[] { secondPoint.Id, uniformAfterPoints.Id });
             Assert.Equal(-2, Record(pointCase.Id, 1).GetValue(2));
+            Assert.Null(Record(pointCase.Id, 3));
+            uniformAfterPoints.Dispose();
             Assert.Null(Record(pointCase.Id, 2));
 
             firstUniform.Dispose();
-            Assert.Equal(1, secondUniform.Id);
+            Assert.Equal(new[] { 1, 2 }, new[] { secondUniform.Id, pointAfterUniforms.Id });
             Assert.Equal(-4, Record(barCase.Id, 1).GetValue(2));
+            Assert.Null(Record(barCase.Id, 3));
+            pointAfterUniforms.Dispose();
             Assert.Null(Record(barCase.Id, 2));
 
             pointCase.Dispose();
@@ -339,14 +378,21 @@ namespace DynamoSimulation.RSA.Tests
         public void AtTheEndOfARunUnusedNodesNotRegisteredAgainAreDeleted()
         {
             StartRobot();
-            var kept = At("kept", () => AnalyticalNode.ByCoordinates(0, 0, 0));
             var dropped = At("dropped", () => AnalyticalNode.ByCoordinates(1, 0, 0));
+            var kept = At("kept", () => AnalyticalNode.ByCoordinates(0, 0, 0));
             var used = At("used", () => AnalyticalNode.ByCoordinates(2, 0, 0));
-            At("bar", () => AnalyticalBar.ByAnalyticalNodes(kept, used));
+            var bar = At("bar", () => AnalyticalBar.ByAnalyticalNodes(kept, used));
+            var loadCase = At("case", () => LoadCase.ByNatureAndType("Live", "Simple", "Q"));
+            // bar 1 carries a uniform load; node 1 is the dropped one
+            At("uniform", () => UniformLoad.ByBars(List(bar), loadCase, 0, 0, -1));
+            At("point", () => PointLoad.ByNodes(List(kept), loadCase, 0, 0, -1));
 
             NextRun();
             At("kept", () => AnalyticalNode.ByCoordinates(0, 0, 0));
+            At("point", () => PointLoad.ByNodes(List(kept), loadCase, 0, 0, -2));
             EndRun();
+
+            Assert.Equal(bar.Id, dropped.Id);
 
             Assert.Equal(1, Structure.Nodes.Exist(kept.Id));
             Assert.Equal(0, Structure.Nodes.Exist(dropped.Id));
@@ -356,11 +402,35 @@ namespace DynamoSimulation.RSA.Tests
         [Fact]
         public void DisposingTheLastTracedObjectResetsRSACore()
         {
+            StartRobot();
             var node = At("a", () => AnalyticalNode.ByCoordinates(0, 0, 0));
             EndRun();
             node.Dispose();
             Assert.Null(RSACore.RSAInstance.RSAApplication);
             Assert.Empty(ObjectTracedManager.ObjectsDictionary);
+
+            // RSA stays open and the graph runs again: the old core's handlers are gone.
+            ExecutionEvents.RaiseGraphPreExecution();
+            EndRun();
+            Assert.Null(RSACore.RSAInstance.RSAApplication);
+        }
+
+        [Fact]
+        public void RSALoadsUtilsDeletesLoadRecordsOfTheirCase()
+        {
+            var node = At("node", () => AnalyticalNode.ByCoordinates(0, 0, 0));
+            var first = At("first", () => LoadCase.ByNatureAndType("Dead", "Simple", "G"));
+            var second = At("second", () => LoadCase.ByNatureAndType("Live", "Simple", "Q"));
+            foreach (var fz in new[] { -1.0, -2, -3, -4 })
+                At("load" + fz, () => PointLoad.ByNodes(List(node), second, 0, 0, fz));
+
+            Assert.True(RSALoadsUtils.Delete(first.Id, second.Id));
+            Assert.Equal(-2, Record(second.Id, 1).GetValue(2));
+            Assert.True(RSALoadsUtils.Delete(List(1, 3), second.Id));
+            Assert.Equal(-3, Record(second.Id, 1).GetValue(2));
+            Assert.Null(Record(second.Id, 2));
+            Assert.Equal(1, Structure.Cases.Exist(first.Id));
+            Assert.Equal(1, Structure.Cases.Exist(second.Id));
         }
     }
 }

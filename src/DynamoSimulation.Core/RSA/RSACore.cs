@@ -462,6 +462,8 @@ namespace DynamoSimulation.RSA
         {
             if (disposing)
             {
+                ExecutionEvents.GraphPreExecution -= DoGraphPreExecution;
+                ExecutionEvents.GraphPostExecution -= DoGraphPostExecution;
                 RSAInstance = null;
             }
         }

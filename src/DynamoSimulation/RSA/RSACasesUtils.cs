@@ -21,7 +21,7 @@ namespace DynamoSimulation.RSA
 
         internal static bool IsSameNature(IRobotCaseNature rsaNature, string nature)
         {
-            if (natures[(int)rsaNature] == nature) return true;
+            if ((int)rsaNature < natures.Count && natures[(int)rsaNature] == nature) return true;
             else return false;
         }
 
@@ -68,7 +68,7 @@ namespace DynamoSimulation.RSA
             IRobotCase RSACase = GetRSACaseById(id);
             if (RSACase != null)
             {
-                if (!IsSameNature(RSACase.Nature, caseNature))
+                if (!IsSameNature(RSACase.Nature, caseNature) && natures.Contains(caseNature))
                 {
                     RSACase.Nature = (IRobotCaseNature)natures.FindIndex(x => x == caseNature);
                     o = true;
@@ -176,13 +176,20 @@ namespace DynamoSimulation.RSA
         /// Create a new RSA Combination Case.
         /// </summary>
         /// <param name="id">the id of the new rsa Combination Case.</param>
+        /// <param name="caseNature">the nature of the new rsa Combination Case: ULS or SLS.</param>
+        /// <param name="caseName">the name of the new rsa Combination Case.</param>
         /// <returns>True if the new RSA Combination Case created successfully. False if failed.</returns>
-        internal static bool CreateCombinationCase(int id)
+        internal static bool CreateCombinationCase(int id, string caseNature, string caseName)
         {
-            RSACore.RSAInstance.RSACases.CreateCombination(id, "", IRobotCombinationType.I_CBT_SLS, IRobotCaseNature.I_CN_ACCIDENTAL, IRobotCaseAnalizeType.I_CAT_STATIC_LINEAR);
+            RSACore.RSAInstance.RSACases.CreateCombination(id, caseName, caseNature == "ULS" ? IRobotCombinationType.I_CBT_ULS : IRobotCombinationType.I_CBT_SLS, IRobotCaseNature.I_CN_ACCIDENTAL, IRobotCaseAnalizeType.I_CAT_STATIC_LINEAR);
 
             // The returned RobotCase is NULL, so we can not know whether it is successfully created.
-            return true;
+            if (RSACore.RSAInstance.RSACases.Exist(id) != 0)
+            {
+                RSACore.RSAInstance.SyncRSADataModel.AddToSyncCases(id, caseNature, "Combination", caseName);
+                return true;
+            }
+            return false;
         }
 
 

@@ -84,7 +84,7 @@ namespace DynamoSimulation.RSA
             {
                 for (int i = 0; i < analyticalNodeIds.Count; i++)
                 {
-                    if (!record.Objects.Contains(analyticalNodeIds[i]))
+                    if (record.Objects.Count != analyticalNodeIds.Count || !record.Objects.Contains(analyticalNodeIds[i]))
                     {
                         o = true;
                         record.Objects.FromText(string.Join(" ", analyticalNodeIds.ToArray()));
@@ -116,7 +116,7 @@ namespace DynamoSimulation.RSA
             {
                 for (int i = 0; i < analyticalBarsIds.Count; i++)
                 {
-                    if (!record.Objects.Contains(analyticalBarsIds[i]))
+                    if (record.Objects.Count != analyticalBarsIds.Count || !record.Objects.Contains(analyticalBarsIds[i]))
                     {
                         o = true;
                         record.Objects.FromText(string.Join(" ", analyticalBarsIds.ToArray()));
@@ -141,34 +141,36 @@ namespace DynamoSimulation.RSA
         }
 
         /// <summary>
-        /// Delete an existing RSA Case when its case id exists.
+        /// Delete an existing RSA Load of an RSA Case when its case id exists; the later loads of the case move up.
         /// </summary>
-        /// <param name="id">the id of the RSA Case to be deleted.</param>
+        /// <param name="id">the id of the RSA Load to be deleted.</param>
+        /// <param name="caseId">the id of the case holding the RSA Load.</param>
         /// <returns>True if deleted successfully. False if failed.</returns>
         internal static bool Delete(int id, int caseId)
         {
 
             if (RSACore.RSAInstance.RSACases.Exist(caseId) != 0)
             {
-                RSACore.RSAInstance.RSACases.Delete(id);
-                if (RSACore.RSAInstance.RSACases.Exist(id) == 0)
+                IRobotLoadRecordMngr records = (RSACore.RSAInstance.RSACases.Get(caseId) as IRobotSimpleCase).Records;
+                int count = records.Count;
+                records.Delete(id);
+                if (records.Count < count)
                 {
-                    RSACore.RSAInstance.SyncRSADataModel.RemoveSyncCasesbyId(id);
+                    RSACore.RSAInstance.SyncRSADataModel.UpdateSyncPointLoads();
+                    RSACore.RSAInstance.SyncRSADataModel.UpdateSyncUniformLoads();
                     return true;
                 }
                 return false;
             }
             return false;
         }
-        internal static bool Delete(List<int> ids)
+        internal static bool Delete(List<int> ids, int caseId)
         {
-            RobotSelection inputsel= RSASelectionUtils.SetCasesSelection(ids);
-            if (inputsel.Count == ids.Count)
+            if (RSACore.RSAInstance.RSACases.Exist(caseId) != 0 && ids.TrueForAll(id => IsLoadExistByIdAndCaseId(id, caseId)))
             {
-                RSACore.RSAInstance.RSACases.DeleteMany(inputsel); 
-                foreach (int id in ids) 
+                foreach (int id in ids.Distinct().OrderByDescending(x => x)) 
                 {
-                    RSACore.RSAInstance.SyncRSADataModel.RemoveSyncCasesbyId(id);
+                    Delete(id, caseId);
                 }
                 return true;
             }
@@ -212,7 +214,9 @@ namespace DynamoSimulation.RSA
             try
             {
                 RobotSimpleCase Case = RSACore.RSAInstance.RSACases.Get(analyticalCaseId) as RobotSimpleCase;
-                if(Case.Records.Count == 0)
+                int dead = 1;
+                while (dead <= Case.Records.Count && Case.Records.Get(dead).Type != IRobotLoadRecordType.I_LRT_DEAD) dead++;
+                if(dead > Case.Records.Count)
                 {
                     int id = Case.Records.New(IRobotLoadRecordType.I_LRT_DEAD);
                     RobotLoadRecord record = Case.Records.Get(id) as RobotLoadRecord;
@@ -222,7 +226,7 @@ namespace DynamoSimulation.RSA
                 }
                 else
                 {
-                    RobotLoadRecord record = Case.Records.Get(1) as RobotLoadRecord;
+                    RobotLoadRecord record = Case.Records.Get(dead) as RobotLoadRecord;
                     record.SetValue((short)IRobotDeadRecordValues.I_DRV_COEFF, coefficient);
                 }
                 return true;

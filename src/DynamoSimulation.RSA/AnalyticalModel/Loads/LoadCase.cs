@@ -122,7 +122,8 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
                 objId = new SerializeRSAObjectId();
                 analyticalLoadCase = new LoadCase(caseNature, caseType, caseName);
                 ObjectTracedManager.RegisterCase(analyticalLoadCase);
-                RSACasesUtils.CreateSimpleCase(analyticalLoadCase.Id, analyticalLoadCase.CaseNature, caseName);
+                if (caseType == "Combination") RSACasesUtils.CreateCombinationCase(analyticalLoadCase.Id, caseNature, caseName);
+                else RSACasesUtils.CreateSimpleCase(analyticalLoadCase.Id, analyticalLoadCase.CaseNature, caseName);
                 objId.SetCase(analyticalLoadCase);
                 TraceUtils.SetTraceData(RSA_TRACE_ID, objId);
             }
@@ -145,14 +146,16 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
                     {
                         analyticalLoadCase = new LoadCase(caseNature, caseType, caseName);
                         ObjectTracedManager.RegisterCase(analyticalLoadCase);
-                        RSACasesUtils.CreateSimpleCase(analyticalLoadCase.Id, analyticalLoadCase.CaseNature, analyticalLoadCase.CaseName);
+                        if (caseType == "Combination") RSACasesUtils.CreateCombinationCase(analyticalLoadCase.Id, caseNature, caseName);
+                        else RSACasesUtils.CreateSimpleCase(analyticalLoadCase.Id, analyticalLoadCase.CaseNature, analyticalLoadCase.CaseName);
                     }
                 }
                 else
                 {
                     analyticalLoadCase = new LoadCase(caseNature, caseType, caseName);
                     ObjectTracedManager.RegisterCase(analyticalLoadCase);
-                    RSACasesUtils.CreateSimpleCase( analyticalLoadCase.Id,analyticalLoadCase.CaseNature, analyticalLoadCase.CaseName);
+                    if (caseType == "Combination") RSACasesUtils.CreateCombinationCase(analyticalLoadCase.Id, caseNature, caseName);
+                    else RSACasesUtils.CreateSimpleCase( analyticalLoadCase.Id,analyticalLoadCase.CaseNature, analyticalLoadCase.CaseName);
                 
                 }
                 objId.SetCase(analyticalLoadCase);

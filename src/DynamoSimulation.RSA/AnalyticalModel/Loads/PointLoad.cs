@@ -144,7 +144,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
 
                         if (analyticalPointLoad.LoadCase.Id != loadCase.Id
                             || !analyticalPointLoad.AnalyticalNodes.Select(x => x.Id).Distinct().ToList().SequenceEqual(analyticalNodes.Select(x => x.Id).Distinct().ToList())
-                            || !analyticalPointLoad.Values.TrueForAll(values.Contains) || !values.TrueForAll(analyticalPointLoad.Values.Contains))
+                            || !analyticalPointLoad.Values.SequenceEqual(values))
                         {
                             analyticalPointLoad = new PointLoad(analyticalNodes, loadCase, values);
                             ObjectTracedManager.RegisterPointLoad(analyticalPointLoad);
@@ -220,6 +220,15 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
                             RSACore.RSAInstance.SyncRSADataModel.FillSyncPointLoads();
                         }
                     }
+                    foreach (var ul in ObjectTracedManager.GetAnalyticalUniformLoads())
+                    {
+                        if (ul.LoadCase.Id == LoadCase.Id && ul.Id > Id)
+                        {
+                            ul.Id -= 1;
+                            ObjectTracedManager.ReorderAndRegisterUniformLoad(ul);
+                            RSACore.RSAInstance.SyncRSADataModel.UpdateSyncUniformLoads();
+                        }
+                    }
 
                 }
             }
@@ -228,7 +237,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
 
         public override string ToString()
         {
-            return "RSA Load Id: " + Id + " \n  UniqueId: " + UniqueId + " \n Case : " + LoadCase + "\n, Node: " + AnalyticalNodes + "\n, Values: (" + FX + ","
+            return "RSA Load Id: " + Id + " \n  UniqueId: " + UniqueId + " \n Case : " + LoadCase + "\n, Node: " + string.Join(" ", AnalyticalNodes.Select(x => x.Id)) + "\n, Values: (" + FX + ","
                     + FY + "," + FZ + "," + MX + "," + MY + "," + MZ + ")\n)";
         }
     }

@@ -390,7 +390,7 @@ namespace DynamoSimulation.RSA
       {
       foreach (KeyValuePair<int, Tuple<int, string, object, bool>> elementI in ObjectsDictionary)
         {
-        if (elementI.Key == uid)
+        if (elementI.Key == uid && elementI.Value.Item2 == type)
           {
           switch (type)
             {

@@ -71,6 +71,7 @@ namespace DynamoSimulation.RSA
                 sc.Data[0] = cas.Number;
                 sc.Data[1] = (int)cas.Nature;
                 sc.Data[2] = (int)cas.Type;
+                sc.Name = cas.Name;
                 RSACore.RSAInstance.SyncRSADataModel.SyncCases.Add(sc);
             }
         }
@@ -86,6 +87,7 @@ namespace DynamoSimulation.RSA
                     RobotOM.RobotLoadRecordMngr loads = (cas as RobotOM.RobotSimpleCase).Records as RobotOM.RobotLoadRecordMngr;
                     for (int iter2 = 1; iter2 < loads.Count + 1; iter2++)
                     {
+                        if (loads.Get(iter2).Type != RobotOM.IRobotLoadRecordType.I_LRT_NODE_FORCE) continue;
                         SyncPointLoad syncPointLoad = new SyncPointLoad();
                         syncPointLoad.IDs[0] = iter2;
                         syncPointLoad.IDs[1] = cas.Number;
@@ -122,6 +124,7 @@ namespace DynamoSimulation.RSA
                     RobotOM.RobotLoadRecordMngr loads = (cas as RobotOM.RobotSimpleCase).Records as RobotOM.RobotLoadRecordMngr;
                     for (int iter2 = 1; iter2 < loads.Count + 1; iter2++)
                     {
+                        if (loads.Get(iter2).Type != RobotOM.IRobotLoadRecordType.I_LRT_BAR_UNIFORM) continue;
                         SyncUniformLoad syncUniformLoad = new SyncUniformLoad();
                         syncUniformLoad.IDs[0] = iter2;
                         syncUniformLoad.IDs[1] = cas.Number;

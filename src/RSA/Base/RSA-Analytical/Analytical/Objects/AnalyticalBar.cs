@@ -79,8 +79,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel
                 }
                 else
                 {
-                    analyticalBar = RSACore.RSAInstance.SyncRSADataModel.GetAnalyticalBarByIdWithoutUIdFromSyncBars(barId);
-                    analyticalBar.UniqueId = ObjectTracedManager.GetNextUnusedObjectId();
+                    analyticalBar = AnalyticalBarBasedOnExistingRSABar(barId);
                     ObjectTracedManager.RegisterBar(analyticalBar);
                     if (RSACore.RSAInstance.SyncRSADataModel.IsBarUpdateNeeded(analyticalBar))
                         RSABarsUtils.Modify(analyticalBar.Id, analyticalBar.StartNode.Id, analyticalBar.EndNode.Id);

@@ -201,7 +201,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
           }
          else if (allowChange == 1)
                 {
-                    if (!((currentLoad.LoadCase.Id == loadCase.Id) && (currentLoad.AnalyticalBars.Select(x=>x.Id).Distinct().ToList().SequenceEqual(analyticalBars.Select(x=>x.Id).Distinct().ToList()))  && currentLoad.Values.TrueForAll(values.Contains)  && values.TrueForAll(currentLoad.Values.Contains)))
+                    if (!((currentLoad.LoadCase.Id == loadCase.Id) && (currentLoad.AnalyticalBars.Select(x=>x.Id).Distinct().ToList().SequenceEqual(analyticalBars.Select(x=>x.Id).Distinct().ToList()))  && currentLoad.Values.SequenceEqual(values)))
                         {
                         currentLoad = new UniformLoad(analyticalBars, loadCase, values);
                         ObjectTracedManager.RegisterUniformLoad(currentLoad);
@@ -289,13 +289,22 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
           RSACore.RSAInstance.SyncRSADataModel.FillSyncUniformLoads();
           }
         }
+      foreach (var pointLoadI in ObjectTracedManager.GetAnalyticalPointLoads())
+        {
+        if (pointLoadI.LoadCase.Id == this.LoadCase.Id && pointLoadI.Id > this.Id)
+          {
+          pointLoadI.Id--;
+          ObjectTracedManager.ReorderAndRegisterPointLoad(pointLoadI);
+          RSACore.RSAInstance.SyncRSADataModel.UpdateSyncPointLoads();
+          }
+        }
       }
     #endregion
     #region Overrides
 
     public override string ToString()
       {
-      return string.Format("RSA Load Id: {0} \n  UniqueId: {1} \n Case : {2}\n, Node: {3}\n, Values: ({4},{5},{6},{7},{8},{9})\n)", Id, UniqueId, LoadCase, AnalyticalBars, FX, FY, FZ,
+      return string.Format("RSA Load Id: {0} \n  UniqueId: {1} \n Case : {2}\n, Node: {3}\n, Values: ({4},{5},{6},{7},{8},{9})\n)", Id, UniqueId, LoadCase, string.Join(" ", AnalyticalBars.Select(x => x.Id)), FX, FY, FZ,
           MX, MY, MZ);
       }
     #endregion
