@@ -3,7 +3,7 @@ using DynamoSimulation.RSA.AnalyticalModel;
 namespace DynamoSimulation.RSA.RSAResults
 {
     /// <summary>
-    /// RSA_ALSALIN Results
+    /// RSA Results
     /// </summary>
     class RSAResults
     {

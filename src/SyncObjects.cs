@@ -34,7 +34,7 @@ namespace DynamoSimulation.RSA
     {
 
     /// <summary>
-    /// Gets or sets a three item array that represents the StartNodeId(at index 0),EndNodeId (at index 1)  and rsaId(at index 2).
+    /// Gets or sets a three item array that represents the rsaId (at index 0), StartNodeId (at index 1) and EndNodeId (at index 2).
     /// </summary>
     /// <value>
     /// The data.
