@@ -91,7 +91,7 @@ namespace DynamoSimulation.RSA
     /// <returns>AnalyticalNode.</returns>
     public static AnalyticalNode GetAnalyticalNodeByRSAId(int id)
     {
-      return GetAnalyticalObjectByByRSAIdAndType(id, "Node") as AnalyticalNode;
+      return GetAnalyticalObjectByRSAIdAndType(id, "Node") as AnalyticalNode;
     }
 
     /// <summary>
@@ -101,7 +101,7 @@ namespace DynamoSimulation.RSA
     /// <returns>AnalyticalBar.</returns>
     public static AnalyticalBar GetAnalyticalBarByRSAId(int id)
     {
-      return GetAnalyticalObjectByByRSAIdAndType(id, "Bar") as AnalyticalBar;
+      return GetAnalyticalObjectByRSAIdAndType(id, "Bar") as AnalyticalBar;
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ namespace DynamoSimulation.RSA
     /// <returns>LoadCase.</returns>
     public static LoadCase GetAnalyticalCaseByRSAId(int id)
     {
-      return GetAnalyticalObjectByByRSAIdAndType(id, "Case") as LoadCase;
+      return GetAnalyticalObjectByRSAIdAndType(id, "Case") as LoadCase;
     }
 
     /// <summary>
@@ -121,7 +121,7 @@ namespace DynamoSimulation.RSA
     /// <returns>PointLoad.</returns>
     public static PointLoad GetAnalyticalPointLoadByRSAId(int id)
     {
-      return GetAnalyticalObjectByByRSAIdAndType(id, "PointLoad") as PointLoad;
+      return GetAnalyticalObjectByRSAIdAndType(id, "PointLoad") as PointLoad;
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ namespace DynamoSimulation.RSA
     /// <returns>UniformLoad.</returns>
     public static UniformLoad GetAnalyticalUniformLoadByRSAId(int id)
     {
-      return GetAnalyticalObjectByByRSAIdAndType(id, "UniformLoad") as UniformLoad;
+      return GetAnalyticalObjectByRSAIdAndType(id, "UniformLoad") as UniformLoad;
     }
 
     /// <summary>
@@ -202,7 +202,7 @@ namespace DynamoSimulation.RSA
       /// <param name="id">The id.</param>
       /// <param name="type">The type.</param>
       /// <returns>The objects that  the RSA id and tape matches</returns>
-    private static object GetAnalyticalObjectByByRSAIdAndType(int id, string type)
+    private static object GetAnalyticalObjectByRSAIdAndType(int id, string type)
     {
       foreach (KeyValuePair<int, Tuple<int, string, object, bool>> elementI in ObjectsDictionary)
         {
@@ -436,37 +436,37 @@ namespace DynamoSimulation.RSA
     /// <summary>
     /// Registers the specified Point Load.
     /// </summary>
-    /// <param name="PointLoad">The Point Load.</param>
-    public static void RegisterPointLoad(PointLoad PointLoad)
+    /// <param name="pointLoad">The Point Load.</param>
+    public static void RegisterPointLoad(PointLoad pointLoad)
     {
-      RegisterObject(PointLoad.UniqueId, PointLoad.Id, "PointLoad", PointLoad, true);
+      RegisterObject(pointLoad.UniqueId, pointLoad.Id, "PointLoad", pointLoad, true);
     }
 
     /// <summary>
     /// Registers the specified Uniform Load.
     /// </summary>
-    /// <param name="UniformLoad">The Uniform Load.</param>
-    public static void RegisterUniformLoad(UniformLoad UniformLoad)
+    /// <param name="uniformLoad">The Uniform Load.</param>
+    public static void RegisterUniformLoad(UniformLoad uniformLoad)
     {
-      RegisterObject(UniformLoad.UniqueId, UniformLoad.Id, "UniformLoad", UniformLoad, true);
+      RegisterObject(uniformLoad.UniqueId, uniformLoad.Id, "UniformLoad", uniformLoad, true);
     }
 
     /// <summary>
     /// Registers the specified Point Load.
     /// </summary>
-    /// <param name="PointLoad">The Point Load.</param>
-    public static void ReorderAndRegisterPointLoad(PointLoad PointLoad)
+    /// <param name="pointLoad">The Point Load.</param>
+    public static void ReorderAndRegisterPointLoad(PointLoad pointLoad)
     {
-      RegisterObject(PointLoad.UniqueId, PointLoad.Id, "PointLoad", PointLoad, false);
+      RegisterObject(pointLoad.UniqueId, pointLoad.Id, "PointLoad", pointLoad, false);
     }
 
     /// <summary>
     /// Registers the specified Uniform Load.
     /// </summary>
-    /// <param name="UniformLoad">The Uniform Load.</param>
-    public static void ReorderAndRegisterUniformLoad(UniformLoad UniformLoad)
+    /// <param name="uniformLoad">The Uniform Load.</param>
+    public static void ReorderAndRegisterUniformLoad(UniformLoad uniformLoad)
     {
-      RegisterObject(UniformLoad.UniqueId, UniformLoad.Id, "UniformLoad", UniformLoad, false);
+      RegisterObject(uniformLoad.UniqueId, uniformLoad.Id, "UniformLoad", uniformLoad, false);
     }
     
       /// <summary>

@@ -132,10 +132,10 @@ namespace DynamoSimulation.RSA
             }
         }
 
-        public static List<string> GetAllRSALabel(int Labeltype)
+        public static List<string> GetAllRSALabel(int labelType)
         {
             List<string> list = new List<string>();
-            RobotNamesArray name = RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)Labeltype);
+            RobotNamesArray name = RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)labelType);
             for (int i=1; i<name.Count+1; i++)
             {
                 string l = name.Get(i);

@@ -52,21 +52,21 @@ namespace DynamoSimulation.RSA
         /// <returns>true if succeed, false if failed.</returns>
         internal static bool Modify(int id, int startNode, int endNode)
         {
-            bool o = false;
+            bool modified = false;
             RobotBar bar = RSABarsUtils.GetRSABarById(id);
             if (bar != null)
             {
                 if (bar.StartNode != startNode)
                 {
                     bar.StartNode = startNode;
-                    o=true;
+                    modified = true;
                 }
                 if (bar.EndNode != endNode)
                 {
                     bar.EndNode = endNode;
-                    o=true;
+                    modified = true;
                 }
-                if(o==true)
+                if (modified)
                 {
                     RSACore.RSAInstance.SyncRSADataModel.UpdateSyncBars(bar);
                 }

@@ -64,23 +64,23 @@ namespace DynamoSimulation.RSA
         /// <returns>true if succeed, false if failed.</returns>
         internal static bool Modify(int id, string caseNature, string caseType, string caseName)
         {
-            bool o = false;
+            bool modified = false;
             IRobotCase RSACase = GetRSACaseById(id);
             if (RSACase != null)
             {
                 if (!IsSameNature(RSACase.Nature, caseNature) && natures.Contains(caseNature))
                 {
                     RSACase.Nature = (IRobotCaseNature)natures.FindIndex(x => x == caseNature);
-                    o = true;
+                    modified = true;
                 }
 
                 if (RSACase.Name != caseName)
                 {
                     RSACase.Name = caseName;
-                    o = true;
+                    modified = true;
                 }
 
-                if (o == true)
+                if (modified)
                 {
                     RSACore.RSAInstance.SyncRSADataModel.UpdateSyncCases(RSACase);
                 }

@@ -78,7 +78,7 @@ namespace DynamoSimulation.RSA
         /// <returns>true if succeed, false if failed.</returns>
         internal static bool ModifyPointLoad(int pointLoadId, List<int> analyticalNodeIds, int analyticalCaseId, List<double> values)
         {
-            bool o = false;
+            bool modified = false;
             IRobotLoadRecord record = GetRSARecordByLoadIdAndCaseId(pointLoadId, analyticalCaseId);
             if (record != null)
             {
@@ -86,7 +86,7 @@ namespace DynamoSimulation.RSA
                 {
                     if (record.Objects.Count != analyticalNodeIds.Count || !record.Objects.Contains(analyticalNodeIds[i]))
                     {
-                        o = true;
+                        modified = true;
                         record.Objects.FromText(string.Join(" ", analyticalNodeIds.ToArray()));
                         break;
                     }
@@ -96,10 +96,10 @@ namespace DynamoSimulation.RSA
                     if (record.GetValue(i) != values[i])
                     {
                         record.SetValue(i, values[i]);
-                        o = true;
+                        modified = true;
                     }
                 }
-                if (o == true)
+                if (modified)
                 {
                     RSACore.RSAInstance.SyncRSADataModel.UpdateSyncPointLoads();
                 }
@@ -110,7 +110,7 @@ namespace DynamoSimulation.RSA
 
         internal static bool ModifyUniformLoad(int uniformLoadId, List<int> analyticalBarsIds, int analyticalCaseId, List<double> values)
         {
-            bool o = false;
+            bool modified = false;
             IRobotLoadRecord record = GetRSARecordByLoadIdAndCaseId(uniformLoadId, analyticalCaseId);
             if (record != null)
             {
@@ -118,7 +118,7 @@ namespace DynamoSimulation.RSA
                 {
                     if (record.Objects.Count != analyticalBarsIds.Count || !record.Objects.Contains(analyticalBarsIds[i]))
                     {
-                        o = true;
+                        modified = true;
                         record.Objects.FromText(string.Join(" ", analyticalBarsIds.ToArray()));
                         break;
                     }
@@ -128,10 +128,10 @@ namespace DynamoSimulation.RSA
                     if (record.GetValue(i) != values[i])
                     {
                         record.SetValue(i, values[i]);
-                        o = true;
+                        modified = true;
                     }
                 }
-                if (o == true)
+                if (modified)
                 {
                     RSACore.RSAInstance.SyncRSADataModel.UpdateSyncUniformLoads();
                 }

@@ -55,13 +55,13 @@ namespace DynamoSimulation.RSA
         {
             SetValues(loadCase.Id,loadCase.UniqueId, "Case");
         }
-        public void SetPointLoad(PointLoad PointLoad)
+        public void SetPointLoad(PointLoad pointLoad)
         {
-            SetValues(PointLoad.Id,PointLoad.UniqueId, "PointLoad");
+            SetValues(pointLoad.Id,pointLoad.UniqueId, "PointLoad");
         }
-        public void SetUniformLoad(UniformLoad UniformLoad)
+        public void SetUniformLoad(UniformLoad uniformLoad)
         {
-            SetValues(UniformLoad.Id,UniformLoad.UniqueId, "UniformLoad");
+            SetValues(uniformLoad.Id,uniformLoad.UniqueId, "UniformLoad");
         }
     }
 }

@@ -83,9 +83,9 @@ namespace DynamoSimulation.RSA.AnalyticalModel
             var tracedNode = TraceUtils.GetTraceData(RSA_TRACE_ID) as SerializeRSAObjectId;
             if (tracedNode == null)
             {
-                var exsitedId = RSANodesUtils.GetRSANodeIdBycoordinatesFromSyncNodes(x, y, z);
+                var existingId = RSANodesUtils.GetRSANodeIdBycoordinatesFromSyncNodes(x, y, z);
                 tracedNode = new SerializeRSAObjectId();
-                if (exsitedId == -1)
+                if (existingId == -1)
                 {
                     node = new AnalyticalNode(x, y, z);
                     ObjectTracedManager.RegisterNode(node);
@@ -94,14 +94,14 @@ namespace DynamoSimulation.RSA.AnalyticalModel
                 else
                 {
                     // if we have many node with same coordinates, making sure  the uId is unique
-                    var existedAnalyticalNode = ObjectTracedManager.GetAnalyticalNodeUIdByRSAId(exsitedId);
-                    if (existedAnalyticalNode != -1)
+                    var existingNodeUId = ObjectTracedManager.GetAnalyticalNodeUIdByRSAId(existingId);
+                    if (existingNodeUId != -1)
                     {
-                        node = ObjectTracedManager.GetAnalyticalNodeByUId(existedAnalyticalNode);
+                        node = ObjectTracedManager.GetAnalyticalNodeByUId(existingNodeUId);
                     }
                     else
                     {
-                        node = RSACore.RSAInstance.SyncRSADataModel.GetAnalyticalNodeByIdWithoutUIdFromSyncNodes(exsitedId);
+                        node = RSACore.RSAInstance.SyncRSADataModel.GetAnalyticalNodeByIdWithoutUIdFromSyncNodes(existingId);
                         node.UniqueId = ObjectTracedManager.GetNextUnusedObjectId();
                     }
                     ObjectTracedManager.RegisterNode(node);

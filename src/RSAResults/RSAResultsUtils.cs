@@ -125,14 +125,14 @@ namespace DynamoSimulation.RSA.RSAResults
 
         internal static Tuple<double, double> GetBarMinValuePosition(string name, int id, int loadCase)
         {
-            var barResultsMax = GetBarResultsMinValue(name, id, loadCase);
-            return new Tuple<double, double>(barResultsMax.Value, barResultsMax.Position);
+            var barResultsMin = GetBarResultsMinValue(name, id, loadCase);
+            return new Tuple<double, double>(barResultsMin.Value, barResultsMin.Position);
         }
 
         internal static double GetBarMinValue(string name, int id, int loadCase = 1)
         {
-            var barResultsMax = GetBarResultsMinValue(name, id, loadCase);
-            return barResultsMax.Value;
+            var barResultsMin = GetBarResultsMinValue(name, id, loadCase);
+            return barResultsMin.Value;
         }
 
         #endregion
