@@ -31,11 +31,11 @@ namespace DynamoSimulation.RSA
             switch (labelType)
             {
                 case (int)IRobotLabelType.I_LT_BAR_SECTION:
-                case 4:
-                case 5:
-                case 6:
-                case 8:
-                case 16:
+                case (int)AttributeTypes.BarRelease:
+                case (int)AttributeTypes.BarOffset:
+                case (int)AttributeTypes.Cable:
+                case (int)AttributeTypes.Material:
+                case (int)AttributeTypes.Member:
                     RobotBar bar = RSABarsUtils.GetRSABarById(id);
                     if (bar != null)
                     {
@@ -44,9 +44,9 @@ namespace DynamoSimulation.RSA
                     }
                     return false;
                 case (int)IRobotLabelType.I_LT_SUPPORT:
-                case 1:
-                case 2:
-                case 15:
+                case (int)AttributeTypes.Release:
+                case (int)AttributeTypes.NodeCompatibility:
+                case (int)AttributeTypes.RigidLink:
                     RobotNode node = RSANodesUtils.GetRSANodeById(id);
                     if (node != null)
                     {
@@ -76,11 +76,11 @@ namespace DynamoSimulation.RSA
             switch (labelType)
             {
                 case (int)IRobotLabelType.I_LT_BAR_SECTION:
-                case 4:
-                case 5:
-                case 6:
-                case 8:
-                case 16:
+                case (int)AttributeTypes.BarRelease:
+                case (int)AttributeTypes.BarOffset:
+                case (int)AttributeTypes.Cable:
+                case (int)AttributeTypes.Material:
+                case (int)AttributeTypes.Member:
                     RobotSelection barSelection = RSASelectionUtils.SetBarsSelection(ids);
                     if (barSelection.Count > 0)
                     {
@@ -89,9 +89,9 @@ namespace DynamoSimulation.RSA
                     }
                     return false;
                 case (int)IRobotLabelType.I_LT_SUPPORT:
-                case 1:
-                case 2:
-                case 15:
+                case (int)AttributeTypes.Release:
+                case (int)AttributeTypes.NodeCompatibility:
+                case (int)AttributeTypes.RigidLink:
                     RobotSelection nodeSelection = RSASelectionUtils.SetNodesSelection(ids);
                     if (nodeSelection.Count > 0)
                     {
