@@ -140,9 +140,7 @@ namespace DynamoSimulation.RSA
     /// <returns>List of PointLoad.</returns>
     public static List<PointLoad> GetAnalyticalPointLoads()
     {
-      var listPointLoads = new List<PointLoad>();
-      listPointLoads = GetAnalyticalObjectByType("PointLoad").Cast<PointLoad>().ToList();
-      return listPointLoads;
+      return GetAnalyticalObjectByType("PointLoad").Cast<PointLoad>().ToList();
     }
 
     /// <summary>
@@ -151,9 +149,7 @@ namespace DynamoSimulation.RSA
     /// <returns>List of UniformLoad.</returns>
     public static List<UniformLoad> GetAnalyticalUniformLoads()
     {
-      var listUniformLoads = new List<UniformLoad>();
-      listUniformLoads = GetAnalyticalObjectByType("UniformLoad").Cast<UniformLoad>().ToList();
-      return listUniformLoads;
+      return GetAnalyticalObjectByType("UniformLoad").Cast<UniformLoad>().ToList();
     }
 
     /// <summary>

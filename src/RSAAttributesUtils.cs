@@ -135,11 +135,10 @@ namespace DynamoSimulation.RSA
         public static List<string> GetAllRSALabel(int labelType)
         {
             List<string> list = new List<string>();
-            RobotNamesArray name = RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)labelType);
-            for (int i=1; i<name.Count+1; i++)
+            RobotNamesArray names = RSACore.RSAInstance.RSALabels.GetAvailableNames((IRobotLabelType)labelType);
+            for (int i=1; i<names.Count+1; i++)
             {
-                string l = name.Get(i);
-                list.Add(l);
+                list.Add(names.Get(i));
             }
             return list;
         }

@@ -53,7 +53,7 @@ namespace DynamoSimulation.RSA
         internal static bool Modify(int id, int startNode, int endNode)
         {
             bool modified = false;
-            RobotBar bar = RSABarsUtils.GetRSABarById(id);
+            RobotBar bar = GetRSABarById(id);
             if (bar != null)
             {
                 if (bar.StartNode != startNode)
@@ -102,8 +102,7 @@ namespace DynamoSimulation.RSA
         /// <returns>The specified RSA bar, if not found, it returns null.</returns>
         internal static RobotBar GetRSABarById(int id)
         {
-            RobotBar bar = RSACore.RSAInstance.RSABars.Get(id) as RobotBar;
-            return bar;
+            return RSACore.RSAInstance.RSABars.Get(id) as RobotBar;
         }
 
         /// <summary>
@@ -127,15 +126,14 @@ namespace DynamoSimulation.RSA
             return -1;
         }
 
-        internal static DynamoSimulation.RSA.AnalyticalModel.AnalyticalBar GetAnalyticalBarByRSAIdWithoutUIdFromRSA(int id)
+        internal static AnalyticalBar GetAnalyticalBarByRSAIdWithoutUIdFromRSA(int id)
         {
             RobotBar rsaBar = GetRSABarById(id);
             if (rsaBar != null)
             {
-                AnalyticalNode an1 = RSANodesUtils.GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(rsaBar.StartNode);
-                AnalyticalNode an2 = RSANodesUtils.GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(rsaBar.EndNode);
-                AnalyticalBar newbar = new AnalyticalBar(an1, an2, rsaBar.Number);
-                return newbar;
+                AnalyticalNode startNode = RSANodesUtils.GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(rsaBar.StartNode);
+                AnalyticalNode endNode = RSANodesUtils.GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(rsaBar.EndNode);
+                return new AnalyticalBar(startNode, endNode, rsaBar.Number);
             }
             return null;
         }

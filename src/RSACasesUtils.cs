@@ -132,8 +132,7 @@ namespace DynamoSimulation.RSA
         /// <returns>The specified RSA Case, if not found, it returns null.</returns>
         internal static IRobotCase GetRSACaseById(int id)
         {
-            IRobotCase Case = RSACore.RSAInstance.RSACases.Get(id);
-            return Case;
+            return RSACore.RSAInstance.RSACases.Get(id);
         }
 
         /// <summary>
@@ -195,8 +194,7 @@ namespace DynamoSimulation.RSA
 
         internal static IRobotCase GetLoadCase(int loadCase)
         {
-            IRobotCase p = RSACore.RSAInstance.RSACases.Get(loadCase);
-            return p;
+            return RSACore.RSAInstance.RSACases.Get(loadCase);
         }
 
         internal static bool IsLoadCaseExist(int loadCase)

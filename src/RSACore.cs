@@ -251,7 +251,7 @@ namespace DynamoSimulation.RSA
                                     {
                                         RSAInstance.RSANodes.Delete(id);
                                     }
-                                    RSAInstance.SyncRSADataModel.RemoveSyncNodesbyId((pair.Value.Item3 as AnalyticalNode).Id);
+                                    RSAInstance.SyncRSADataModel.RemoveSyncNodesbyId(id);
                                 }
                                 else
                                 {

@@ -137,7 +137,7 @@ namespace DynamoSimulation.RSA
                 }
                 return true;
             }
-            return false; ;
+            return false;
         }
 
         /// <summary>
@@ -188,8 +188,7 @@ namespace DynamoSimulation.RSA
         internal static IRobotLoadRecord GetRSARecordByLoadIdAndCaseId(int loadId, int loadCaseId)
         {
             RobotSimpleCase Case = RSACore.RSAInstance.RSACases.Get(loadCaseId) as RobotSimpleCase;
-            IRobotLoadRecord record = Case.Records.Get(loadId);
-            return record;
+            return Case.Records.Get(loadId);
         }
 
         /// <summary>

@@ -100,13 +100,12 @@ namespace DynamoSimulation.RSA
             return RSACore.RSAInstance.RSANodes.Get(id) as RobotNode;
         }
 
-        internal static DynamoSimulation.RSA.AnalyticalModel.AnalyticalNode GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(int id)
+        internal static AnalyticalNode GetAnalyticalNodeByRSAIdWithoutUIdFromRSA(int id)
         {
             RobotNode rsaNode = GetRSANodeById(id);
             if (rsaNode != null)
             {
-                DynamoSimulation.RSA.AnalyticalModel.AnalyticalNode node = new DynamoSimulation.RSA.AnalyticalModel.AnalyticalNode(rsaNode.X, rsaNode.Y, rsaNode.Z, rsaNode.Number);
-                return node;
+                return new AnalyticalNode(rsaNode.X, rsaNode.Y, rsaNode.Z, rsaNode.Number);
             }
             return null;
         }

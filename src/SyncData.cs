@@ -310,8 +310,7 @@ namespace DynamoSimulation.RSA
             int index = RSACore.RSAInstance.SyncRSADataModel.SyncBars.FindIndex(o => o.Data[0] == id);
             if (index != -1)
             {
-                SyncBar sBar = new SyncBar();
-                sBar = RSACore.RSAInstance.SyncRSADataModel.SyncBars[index];
+                SyncBar sBar = RSACore.RSAInstance.SyncRSADataModel.SyncBars[index];
                 if (sBar.Data[1] != start)
                 {
                     return true;
@@ -331,8 +330,7 @@ namespace DynamoSimulation.RSA
             int index = RSACore.RSAInstance.SyncRSADataModel.SyncNodes.FindIndex(o => o.Id == id);
             if (index != -1)
             {
-                SyncNode syncNode = new SyncNode();
-                syncNode = RSACore.RSAInstance.SyncRSADataModel.SyncNodes[index];
+                SyncNode syncNode = RSACore.RSAInstance.SyncRSADataModel.SyncNodes[index];
                 if (!AreAlmostEquals(x, syncNode.Data[0], accuracy))
                 {
                     return true;
@@ -354,8 +352,7 @@ namespace DynamoSimulation.RSA
             int index = RSACore.RSAInstance.SyncRSADataModel.SyncCases.FindIndex(o => o.Data[0] == id);
             if (index != -1)
             {
-                SyncCase syncCase = new SyncCase();
-                syncCase = RSACore.RSAInstance.SyncRSADataModel.SyncCases[index];
+                SyncCase syncCase = RSACore.RSAInstance.SyncRSADataModel.SyncCases[index];
                 List<string> natureNames = new List<string>() { "Dead", "Live", "Wind", "Snow" };
                 List<string> typeNames = new List<string>() { "Simple", "Combination" };
                 if (syncCase.Data[1] != (natureNames.FindIndex(x => x == caseNature)))
@@ -379,8 +376,7 @@ namespace DynamoSimulation.RSA
             int index = RSACore.RSAInstance.SyncRSADataModel.SyncPointLoads.FindIndex(o => o.IDs[0] == pointLoadId && o.IDs[1] == caseId);
             if (index != -1)
             {
-                SyncPointLoad syncPointLoad = new SyncPointLoad();
-                syncPointLoad = RSACore.RSAInstance.SyncRSADataModel.SyncPointLoads[index];
+                SyncPointLoad syncPointLoad = RSACore.RSAInstance.SyncRSADataModel.SyncPointLoads[index];
                 if (syncPointLoad.IDs[0] != pointLoadId)
                 {
                     return true;
@@ -409,8 +405,7 @@ namespace DynamoSimulation.RSA
             int index = RSACore.RSAInstance.SyncRSADataModel.SyncUniformLoads.FindIndex(o => o.IDs[0] == uniformLoadId && o.IDs[1] == caseId);
             if (index != -1)
             {
-                SyncUniformLoad syncUniformLoad = new SyncUniformLoad();
-                syncUniformLoad = RSACore.RSAInstance.SyncRSADataModel.SyncUniformLoads[index];
+                SyncUniformLoad syncUniformLoad = RSACore.RSAInstance.SyncRSADataModel.SyncUniformLoads[index];
                 if (syncUniformLoad.IDs[0] != uniformLoadId)
                 {
                     return true;
@@ -609,8 +604,7 @@ namespace DynamoSimulation.RSA
 
         internal bool IsExistPointLoadUsed(int pointLoadId,int nodeId,int caseId)
         {
-            int i = 0;
-            i = RSACore.RSAInstance.SyncRSADataModel.SyncPointLoads.FindIndex(x => x.IDs[0] == pointLoadId);
+            int i = RSACore.RSAInstance.SyncRSADataModel.SyncPointLoads.FindIndex(x => x.IDs[0] == pointLoadId);
             if (i != -1)
             {
                 i = RSACore.RSAInstance.SyncRSADataModel.SyncCases.FindIndex(x => x.Data[0] == caseId);
@@ -639,8 +633,7 @@ namespace DynamoSimulation.RSA
 
         internal bool IsExistUniformLoadUsed(int uniformLoadId, int nodeId, int caseId)
         {
-            int i = 0;
-            i = RSACore.RSAInstance.SyncRSADataModel.SyncUniformLoads.FindIndex(x => x.IDs[0] == uniformLoadId);
+            int i = RSACore.RSAInstance.SyncRSADataModel.SyncUniformLoads.FindIndex(x => x.IDs[0] == uniformLoadId);
             if (i != -1)
             {
                 i = RSACore.RSAInstance.SyncRSADataModel.SyncCases.FindIndex(x => x.Data[0] == caseId);

@@ -260,7 +260,6 @@ namespace DynamoSimulation.RSA.AnalyticalModel
                         }
                     }
                 }
-                analyticalBar = null;
                 int isAllowToModifyBarResult = ObjectTracedManager.IsAllowToModifyByRSAIdAndType(serializeId.ObjectId, "Bar");
 
                 analyticalBar = ObjectTracedManager.GetAnalyticalBarByRSAId(serializeId.ObjectId);

@@ -261,8 +261,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel
             }
             try
             {
-                var sp = AnalyticalModel.AnalyticalAttributes.SetSupport(name, this);
-                return sp;
+                return AnalyticalAttributes.SetSupport(name, this);
             }
             catch
             {
@@ -285,8 +284,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel
             }
             try
             {
-                var nn = AnalyticalModel.AnalyticalAttributes.SetSupports(name, nodes);
-                return nn;
+                return AnalyticalAttributes.SetSupports(name, nodes);
             }
             catch
             {

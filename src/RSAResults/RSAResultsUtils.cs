@@ -310,37 +310,31 @@ namespace DynamoSimulation.RSA.RSAResults
 
         private static RobotOM.RobotBarForceData GetBarForceData(int id, int loadCase, double position)
         {
-            var barResultsForceData = RSACore.RSAInstance.RSABarForces.Value(id, loadCase, position);
-            return barResultsForceData;
+            return RSACore.RSAInstance.RSABarForces.Value(id, loadCase, position);
         }
 
         private static RobotOM.RobotBarStressData GetBarStressData(int id, int loadCase, double position)
         {
-            var barResultsStressData = RSACore.RSAInstance.RSABarStresses.Value(id, loadCase, position);
-            return barResultsStressData;
+            return RSACore.RSAInstance.RSABarStresses.Value(id, loadCase, position);
         }
 
         private static RobotOM.RobotBarDeflectionData GetBarDeflectionData(int id, int loadCase, double position)
         {
-            var barResultsDeflectionData = RSACore.RSAInstance.RSABarDeflections.Value(id, loadCase, position);
-            return barResultsDeflectionData;
+            return RSACore.RSAInstance.RSABarDeflections.Value(id, loadCase, position);
         }
 
         private static RobotOM.RobotDisplacementData GetBarDisplacementData(int id, int loadCase, double position)
         {
-            var barResultsDisplacementData = RSACore.RSAInstance.RSABarDisplacements.Value(id, position, loadCase, 1) as RobotOM.RobotDisplacementData;
-            return barResultsDisplacementData;
+            return RSACore.RSAInstance.RSABarDisplacements.Value(id, position, loadCase, 1) as RobotOM.RobotDisplacementData;
         }
 
         private static RobotOM.RobotDisplacementData GetNodeDisplacementData(int id, int loadCase)
         {
-            var nodeResultsDisplacementData = RSACore.RSAInstance.RSANodeDisplacements.Value(id, loadCase) as RobotOM.RobotDisplacementData;
-            return nodeResultsDisplacementData;
+            return RSACore.RSAInstance.RSANodeDisplacements.Value(id, loadCase) as RobotOM.RobotDisplacementData;
         }
         private static RobotOM.RobotReactionData GetNodeReactionData(int id, int loadCase)
         {
-            var nodeResultsReactionData = RSACore.RSAInstance.RSANodeReactions.Value(id, loadCase);
-            return nodeResultsReactionData;
+            return RSACore.RSAInstance.RSANodeReactions.Value(id, loadCase);
         }
 
         internal static double GetNodeReactionsResultsValue(string name, int id, int loadCase)

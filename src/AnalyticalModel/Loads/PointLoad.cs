@@ -207,10 +207,8 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
                 if (RSACore.RSAInstance.IsRSARunning())
                 {
                     RSACore.RSAInstance.SyncRSADataModel.RemoveSyncPointLoadsbyIdAndCaseId(Id, LoadCase.Id);
-                    (((RobotOM.IRobotSimpleCase)(RSACore.RSAInstance.RSACases.Get(LoadCase.Id) as RobotOM.RobotSimpleCase)).Records).Delete(Id);
-                    var PointLoadLst = new List<PointLoad>();
-                    PointLoadLst = ObjectTracedManager.GetAnalyticalPointLoads();
-                    foreach (var pl in PointLoadLst)
+                    (RSACore.RSAInstance.RSACases.Get(LoadCase.Id) as RobotOM.RobotSimpleCase).Records.Delete(Id);
+                    foreach (var pl in ObjectTracedManager.GetAnalyticalPointLoads())
                     {
                         if (pl.LoadCase.Id == LoadCase.Id && pl.Id > Id)
                         {

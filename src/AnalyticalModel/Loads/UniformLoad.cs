@@ -5,7 +5,6 @@ using Autodesk.DesignScript.Geometry;
 using Autodesk.DesignScript.Runtime;
 using DynamoServices;
 using RobotOM;
-using DynamoSimulation.RSA.AnalyticalModel.Loads;
 
 namespace DynamoSimulation.RSA.AnalyticalModel.Loads
   {
@@ -277,9 +276,7 @@ namespace DynamoSimulation.RSA.AnalyticalModel.Loads
       lRecords.Delete(this.Id);
 
       //fix the case "numbers" of other loads that are created after this load
-      var uLoads = new List<UniformLoad>();
-      uLoads = ObjectTracedManager.GetAnalyticalUniformLoads();
-      foreach (var loadI in uLoads)
+      foreach (var loadI in ObjectTracedManager.GetAnalyticalUniformLoads())
         {
         if (loadI.LoadCase.Id == this.LoadCase.Id && loadI.Id > this.Id)
           {
